@@ -49,6 +49,7 @@ public class SkillPerkStar : MonoBehaviour
 
 
     public void playParticles() {
+        Instantiate(refs.particlePrefab, transform.position, Quaternion.identity, refs.particleHolder.transform);
     }
 
 

@@ -9,6 +9,8 @@ namespace Sound
 
         void Start()
         {
+            EventManager.Connect(SimpleEvent.GAME_START, onGameStart);
+            EventManager.Connect(SimpleEvent.GAME_END, onGameEnd);
         }
 
         void onGameEnd()
