@@ -9,8 +9,6 @@ public class AnalyticsService : MonoBehaviour
 {
     void Awake() => EventManager.Connect<OnAnalyticsEvent>(Print);
 
-    void OnDestroy() => EventManager.Disconnect<OnAnalyticsEvent>(Print);
-
     void Print(OnAnalyticsEvent analyticsEvent)
         => Console.WriteLine($"analytics: {analyticsEvent.type} " + string.Join(" ", analyticsEvent.data.Select(d => $"{d.Key}={d.Value}")));
 }

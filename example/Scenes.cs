@@ -65,7 +65,6 @@ public static class Scenes
         var skylineCamera = Add<Camera>("SkylineCamera");
         var city = Add<BitCityManager>("City");
         var crane = Make("Crane", city.transform);
-        crane.transform.localPosition = new Vector3(0f, 3f);
         var roofMaker = Add<RoofMaker>("RoofMaker", crane.transform);
         var wedge = Add<MeshFilter>("Wedge", roofMaker.transform);
         Host.Set(roofMaker,

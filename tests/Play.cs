@@ -32,7 +32,11 @@ public abstract class Play : IDisposable
         Console.SetOut(output);
     }
 
-    public void Dispose() => Console.SetOut(console);
+    public void Dispose()
+    {
+        Console.SetOut(console);
+        Directory.Delete(dataFolder, true);
+    }
 
     protected string Output => output.ToString();
 
