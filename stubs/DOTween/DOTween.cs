@@ -8,7 +8,7 @@ using UnityEngine.UI;
 
 namespace DG.Tweening
 {
-    public enum Ease { Linear, OutQuad }
+    public enum Ease { Linear }
 
     public class Tween
     {
@@ -17,7 +17,6 @@ namespace DG.Tweening
         float elapsed;
         int loops = 1, loop;
         bool autoKill = true;
-        Ease ease;
         Action onUpdate, onComplete;
         internal bool killed, finished;
 
@@ -30,7 +29,7 @@ namespace DG.Tweening
 
         public Tween SetLoops(int loops) { this.loops = loops; return this; }
         public Tween SetAutoKill(bool autoKill) { this.autoKill = autoKill; return this; }
-        public Tween SetEase(Ease ease) { this.ease = ease; return this; }
+        public Tween SetEase(Ease ease) => this;
         public Tween OnUpdate(Action action) { onUpdate = action; return this; }
         public Tween OnComplete(Action action) { onComplete = action; return this; }
         public void Kill() => killed = true;
@@ -39,7 +38,7 @@ namespace DG.Tweening
         {
             elapsed += deltaTime;
             float t = duration > 0f ? Math.Min(elapsed / duration, 1f) : 1f;
-            apply(ease == Ease.OutQuad ? t * (2f - t) : t);
+            apply(t);
             onUpdate?.Invoke();
             if (t < 1f)
                 return;
