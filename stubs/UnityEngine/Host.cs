@@ -34,14 +34,9 @@ namespace UnityEngine
             destroys.Clear();
             DG.Tweening.DOTween.tweens.Clear();
             P7.CanvasFlow.Storyboard.Clear();
-            Build(scenes[index]);
-        }
-
-        // Objects made by the builder get Awake and OnEnable once all of them exist, as in a scene.
-        public static void Build(Action builder)
-        {
+            // Objects made by the builder get Awake and OnEnable once all of them exist.
             building = true;
-            try { builder(); }
+            try { scenes[index](); }
             finally { building = false; }
             foreach (var go in objects.Where(g => g.transform.parent == null && g.activeInHierarchy).ToList())
                 Propagate(go, true);
@@ -125,18 +120,12 @@ namespace UnityEngine
         static IEnumerable<MonoBehaviour> Running() => objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>());
         static bool Live(MonoBehaviour m) => !m.destroyed && m.isEnabled && m.awoken && m.gameObject.activeInHierarchy;
 
+        // A message or an Invoke finds its method by name at any visibility, base classes included.
+        static MethodInfo Method(Type type, string name)
+            => type == typeof(MonoBehaviour) ? null : type.GetMethod(name, Members, Type.EmptyTypes) ?? Method(type.BaseType, name);
+
         internal static void Message(MonoBehaviour target, string name)
-        {
-            for (var type = target.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
-            {
-                var method = type.GetMethod(name, Members, Type.EmptyTypes);
-                if (method != null)
-                {
-                    method.Invoke(target, BindingFlags.DoNotWrapExceptions, null, null, null);
-                    return;
-                }
-            }
-        }
+            => Method(target.GetType(), name)?.Invoke(target, BindingFlags.DoNotWrapExceptions, null, null, null);
 
         internal static void ActiveChanged(GameObject go, bool was)
         {
@@ -190,12 +179,7 @@ namespace UnityEngine
         }
 
         internal static void Invoke(MonoBehaviour owner, string methodName, float time)
-        {
-            MethodInfo method = null;
-            for (var type = owner.GetType(); method == null && type != typeof(MonoBehaviour); type = type.BaseType)
-                method = type.GetMethod(methodName, Members, Type.EmptyTypes);
-            invokes.Add((owner, method, Time.time + time));
-        }
+            => invokes.Add((owner, Method(owner.GetType(), methodName), Time.time + time));
 
         internal static void Destroy(Object obj, float t)
         {
@@ -251,10 +235,7 @@ namespace UnityEngine
             clone.name = root.name + "(Clone)";
             foreach (var pair in map.Where(p => p.Key is Component && !(p.Key is Transform)).ToList())
                 CopyFields(pair.Key, pair.Value, map);
-            bool wasBuilding = building;
-            building = true;
             clone.transform.SetParent(parent, false);
-            building = wasBuilding;
             if (position.HasValue)
                 clone.transform.position = position.Value;
             if (rotation.HasValue)
