@@ -56,9 +56,6 @@ public static class Scenes
         var soundSystem = Add<SoundSystem>("SoundSystem");
         soundSystem.refs.soundEventHandlerPrefab = sfx.AddComponent<SoundEventHandler>();
         soundSystem.soundConfigurations = new[] { new SoundSystem.SoundConfig { simpleEvent = SimpleEvent.GAME_END, audioClip = new AudioClip { name = "CityBuilt" }, enabled = true } };
-        var music = Add<AudioSource>("Music");
-        music.clip = new AudioClip { name = "Theme" };
-        music.gameObject.AddComponent<SoundTrackManager>().refs.audioSource = music;
         Add<AnalyticsService>("Analytics");
 
         var mainCamera = Add<Camera>("MainCamera");
@@ -76,6 +73,8 @@ public static class Scenes
             ("fakeWedgeMaterial", new Material()));
 
         var roof = RoofPrefab();
+        var sparkles = Prefab("Sparkles");
+        sparkles.AddComponent<ParticleSystem>();
         var rating = Prefab("RatingText");
         Add<TMP_Text>("Rating", rating.transform);
         var prompt = Prefab("PromptText");
@@ -89,10 +88,10 @@ public static class Scenes
             ("refs.housePrefab", HousePrefab().gameObject),
             ("refs.qualities", new List<BitCityManager.HouseQuality>
             {
-                new BitCityManager.HouseQuality { percentage = 0.05f, name = "PERFECT!", color = new Color(1f, 0.85f, 0.2f), height = 1f, score = 50, gold = true, roofPrefab = roof },
-                new BitCityManager.HouseQuality { percentage = 0.12f, name = "GREAT!", color = new Color(0.5f, 0.8f, 1f), height = 0.8f, score = 30, roofPrefab = roof },
-                new BitCityManager.HouseQuality { percentage = 0.25f, name = "GOOD", color = Color.white, height = 0.6f, score = 10, roofPrefab = roof },
-                new BitCityManager.HouseQuality { percentage = float.PositiveInfinity, name = "MISS", color = new Color(0.5f, 0.5f, 0.5f), height = 0.3f, fail = true, roofPrefab = roof }
+                new BitCityManager.HouseQuality { percentage = 0.05f, name = "PERFECT!", color = new Color(1f, 0.85f, 0.2f), height = 1f, score = 50, gold = true, entryParticles = sparkles, roofPrefab = roof },
+                new BitCityManager.HouseQuality { percentage = 0.12f, name = "GREAT!", color = new Color(0.5f, 0.8f, 1f), height = 0.8f, score = 30, entryParticles = sparkles, roofPrefab = roof },
+                new BitCityManager.HouseQuality { percentage = 0.25f, name = "GOOD", color = Color.white, height = 0.6f, score = 10, entryParticles = sparkles, roofPrefab = roof },
+                new BitCityManager.HouseQuality { percentage = float.PositiveInfinity, name = "MISS", color = new Color(0.5f, 0.5f, 0.5f), height = 0.3f, fail = true, entryParticles = sparkles, roofPrefab = roof }
             }),
             ("refs.houseSlider", Make("Houses", city.transform).transform),
             ("refs.progressBar", Add<Image>("ProgressBar", gameCanvas.transform)),
@@ -178,7 +177,10 @@ public static class Scenes
         var skyline = Prefab("Skyline").AddComponent<CityVisuals>();
         skyline.houses = new Transform[5];
         for (int i = 0; i < skyline.houses.Length; i++)
+        {
             skyline.houses[i] = Add<SpriteRenderer>("Tower", skyline.transform).transform;
+            skyline.houses[i].localScale = Vector3.zero;
+        }
         skyline.minHouseWidth = 0.006f;
         skyline.maxHouseWidth = 0.012f;
         skyline.minHeight = 0.01f;

@@ -36,12 +36,6 @@ namespace GameEventSystem
             typedHandlers[typeof(T)] = Delegate.Combine(handlers, handler);
         }
 
-        public static void Disconnect<T>(Action<T> handler)
-        {
-            if (typedHandlers.TryGetValue(typeof(T), out var handlers))
-                typedHandlers[typeof(T)] = Delegate.Remove(handlers, handler);
-        }
-
         public static void Send<T>(T typedEvent)
         {
             if (typedHandlers.TryGetValue(typeof(T), out var handlers))

@@ -158,6 +158,8 @@ public class ComponentTests : Built
         Assert.Equal("big", 5.Match<int, string>((x => x < 3, "small"), (x => x > 3, "big")));
         Assert.Equal((true, false, true, false), (3.In(1, 2, 3), 4.In(1, 2, 3), 4.In((0, 5)), 5.In((0, 5))));
         var items = Enumerable.Range(0, 20).ToList();
-        Assert.Equal(items, items.RandomOrder().OrderBy(x => x));
+        var shuffled = items.RandomOrder().ToList();
+        Assert.NotEqual(items, shuffled);
+        Assert.Equal(items, shuffled.Order());
     }
 }

@@ -46,12 +46,23 @@ public abstract class CityPlay : GamePlay
     int EndCards => Output.Split('\n').Count(line => line == "canvas: GameOverCanvas");
 
     /// <summary>
-    /// Asserts that the last click showed the ad and then started the named city's match.
+    /// Clicks the end card's button and asserts that this click showed the ad before the canvas
+    /// that follows.
     /// </summary>
-    protected void AssertAdThenMatch(string city)
+    protected void ClickAfterAd(string button, string canvas)
     {
-        int ad = Output.LastIndexOf(Screens.AdLine);
-        Assert.True(ad >= 0 && Output.IndexOf("canvas: GameCanvas", ad) > ad, "the match follows the ad");
+        int from = Output.Length;
+        Screens.Click(button);
+        int ad = Output.IndexOf(Screens.AdLine, from);
+        Assert.True(ad >= 0 && Output.IndexOf("canvas: " + canvas, ad) > ad, "the canvas follows the ad");
+    }
+
+    /// <summary>
+    /// Clicks Next or Restart and asserts that the ad is followed by the named city's match.
+    /// </summary>
+    protected void ClickAdThenMatch(string button, string city)
+    {
+        ClickAfterAd(button, "GameCanvas");
         Assert.Equal(city, CityManager.Instance.CurrentCity.name);
         Assert.Equal(city, Find<TMPro.TMP_Text>("Sign").text);
         Assert.Equal(CityManager.Instance.CurrentCity.houses, Get<List<BuildableHouse>>(City, "houses").Count);
@@ -90,16 +101,36 @@ public class CityTests : CityPlay
     public CityTests() : base("{\"showTutorial\":false}") { }
 
     [Fact]
-    public void PlayingACityScoresEachRoofThenSavesSkylineHighScoreAndLevelAndEndsOnTheEndCard()
+    public void PlayingACityShowsEachRoofsBuildThenSavesSkylineHighScoreAndLevelAndEndsOnTheEndCard()
     {
-        PlayCity(4, "PERFECT!");
-        Assert.Contains("Score: 200", Output);
+        var houses = Get<List<BuildableHouse>>(City, "houses").Select(h => h.transform).ToList();
+        var progress = Find<UnityEngine.UI.Image>("ProgressBar");
+        Build("GOOD");
+        int citizens = Named(houses[0], "Citizen(Clone)").Count;
+        Assert.NotEmpty(Named(houses[0], "Window(Clone)"));
+        Seconds(1.5f);
+        Assert.Equal(3, Named(houses[0], "Sparkles(Clone)").Count);
+        Seconds(2.5f);
+        Assert.Equal((int)(citizens * 0.6f), Named(houses[0], "PlusOne(Clone)").Count);
+        var towers = Named(houses[0], "Tower");
+        Assert.Equal((3, 2), (towers.Count(t => t.localScale.y > 0f), towers.Count(t => Vector3.SqrMagnitude(t.localScale) == 0f)));
+        Assert.True(Named(houses[0], "Chimney").Single().gameObject.activeSelf);
+        Assert.Equal(0.5f, progress.fillAmount);
+
+        Build("MISS");
+        Seconds(1.5f);
+        Assert.Single(Named(houses[1], "Sparkles(Clone)"));
+        Assert.Empty(Named(houses[1], "Citizen(Clone)").Concat(Named(houses[1], "PlusOne(Clone)")));
+
+        PlayCity("PERFECT!", "PERFECT!");
+        Assert.Contains("Score: 110", Output);
         Assert.Contains("Rating: CITY BUILT!", Output);
+        Assert.Equal(1f, progress.fillAmount);
         var png = File.ReadAllBytes(BitCityManager.SkylinePath("Harbor"));
         Assert.Equal(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, png.Take(8));
         Assert.Equal((4 + 2) * 4 * 30, BinaryPrimitives.ReadInt32BigEndian(png.AsSpan(16)));
         Assert.Equal(250, BinaryPrimitives.ReadInt32BigEndian(png.AsSpan(20)));
-        Assert.Equal("200", File.ReadAllText(Path.Combine(dataFolder, "Harbor_hi")));
+        Assert.Equal("110", File.ReadAllText(Path.Combine(dataFolder, "Harbor_hi")));
         Assert.Equal(1, Screens.Saved("highestLevel"));
         Assert.NotNull(GameObject.Find("GameOverCanvas"));
         Assert.Null(GameObject.Find("GameCanvas"));
@@ -113,11 +144,9 @@ public class CityTests : CityPlay
         Assert.Equal("Harbor", Screens.EndCard.refs.levelLabel.text);
         Assert.False(Screens.EndCard.refs.menuButton.activeSelf);
 
-        Screens.Click("Restart");
-        AssertAdThenMatch("Harbor");
+        ClickAdThenMatch("Restart", "Harbor");
         PlayCity(4, "GOOD");
-        Screens.Click("Next");
-        AssertAdThenMatch("Hilltop");
+        ClickAdThenMatch("Next", "Hilltop");
     }
 
     [Fact]
@@ -169,8 +198,7 @@ public class BuiltCitiesTests : CityPlay
         Assert.Equal("250/250", Screens.EndCard.refs.roundScore.text);
         Assert.True(Screens.EndCard.refs.menuButton.activeSelf);
 
-        Screens.Click("Menu");
-        Assert.True(Output.LastIndexOf("canvas: MainMenu") > Output.LastIndexOf(Screens.AdLine));
+        ClickAfterAd("Menu", "MainMenu");
         Assert.Equal(3, Screens.CityElements().Count);
     }
 

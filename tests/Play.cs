@@ -58,6 +58,9 @@ public abstract class Play : IDisposable
     protected static T Get<T>(object target, string name)
         => (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
 
+    protected static List<Transform> Named(Transform root, string name)
+        => root.Cast<Transform>().SelectMany(child => Named(child, name).Prepend(child)).Where(t => t.name == name).ToList();
+
     protected static T Find<T>(string name) where T : Component => GameObject.Find(name).GetComponent<T>();
 }
 

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using GameEventSystem;
 using P7.CanvasFlow;
+using Sound;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -41,17 +42,6 @@ public class GameSceneTests : GamePlay
     public GameSceneTests() : base("{\"showTutorial\":false}") { }
 
     [Fact]
-    public void SoundSystemAndSoundTrackPlayOnTheGameEvents()
-    {
-        Host.Frame(Step);
-        EventManager.Send(SimpleEvent.GAME_START);
-        Assert.Contains("Music: plays Theme", Output);
-        EventManager.Send(SimpleEvent.GAME_END);
-        Assert.Contains("Music: stops Theme", Output);
-        Assert.Contains("Sfx(Clone): plays CityBuilt", Output);
-    }
-
-    [Fact]
     public void GameCanvasDebugEventsLeadToTheirCanvases()
     {
         EventManager.Send(SimpleEvent.EXAMPLE_CANVAS_SHOW);
@@ -64,6 +54,31 @@ public class GameSceneTests : GamePlay
 
 public class TemplateScreenTests : Built
 {
+    [Fact]
+    public void SoundSystemPlaysItsEnabledClipsAndTheSoundTrackFollowsGameStartAndEnd()
+    {
+        Scene(() =>
+        {
+            var sfx = Scenes.Prefab("Sfx");
+            sfx.AddComponent<AudioSource>();
+            var sound = Scenes.Add<SoundSystem>("SoundSystem");
+            sound.refs.soundEventHandlerPrefab = sfx.AddComponent<SoundEventHandler>();
+            sound.soundConfigurations = new[]
+            {
+                new SoundSystem.SoundConfig { simpleEvent = SimpleEvent.GAME_END, audioClip = new AudioClip { name = "CityBuilt" }, enabled = true },
+                new SoundSystem.SoundConfig { simpleEvent = SimpleEvent.GAME_START, audioClip = new AudioClip { name = "Muted" } }
+            };
+            var music = Scenes.Add<AudioSource>("Music");
+            music.clip = new AudioClip { name = "Theme" };
+            music.gameObject.AddComponent<SoundTrackManager>().refs.audioSource = music;
+        });
+        Host.Frame(Step);
+        EventManager.Send(SimpleEvent.GAME_START);
+        Assert.Equal("Music: plays Theme", Output.Trim());
+        EventManager.Send(SimpleEvent.GAME_END);
+        Assert.Equal(new[] { "Music: plays Theme", "Music: stops Theme", "Sfx(Clone): plays CityBuilt" }, Output.Trim().Split('\n').Order());
+    }
+
     [Fact]
     public void MenuCanvasShowsTheHighScoreAndLeavesOnGameStartOrTutorial()
     {
