@@ -104,7 +104,7 @@ public class CityTests : CityPlay
     public void PlayingACityShowsEachRoofsBuildThenSavesSkylineHighScoreAndLevelAndEndsOnTheEndCard()
     {
         var houses = Get<List<BuildableHouse>>(City, "houses").Select(h => h.transform).ToList();
-        var progress = Find<UnityEngine.UI.Image>("ProgressBar");
+        var progress = Find<Image>("ProgressBar");
         Build("GOOD");
         int citizens = Named(houses[0], "Citizen(Clone)").Count;
         Assert.NotEmpty(Named(houses[0], "Window(Clone)"));
