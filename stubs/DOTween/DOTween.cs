@@ -16,7 +16,6 @@ namespace DG.Tweening
         readonly Action<float> apply;
         float elapsed;
         int loops = 1, loop;
-        bool autoKill = true;
         Action onUpdate, onComplete;
         internal bool killed, finished;
 
@@ -28,7 +27,8 @@ namespace DG.Tweening
         }
 
         public Tween SetLoops(int loops) { this.loops = loops; return this; }
-        public Tween SetAutoKill(bool autoKill) { this.autoKill = autoKill; return this; }
+        // A finished tween is removed whether or not it is auto-killed: nothing here restarts one.
+        public Tween SetAutoKill(bool autoKill) => this;
         public Tween SetEase(Ease ease) => this;
         public Tween OnUpdate(Action action) { onUpdate = action; return this; }
         public Tween OnComplete(Action action) { onComplete = action; return this; }
@@ -50,7 +50,6 @@ namespace DG.Tweening
             }
             finished = true;
             onComplete?.Invoke();
-            killed |= autoKill;
         }
     }
 
