@@ -43,7 +43,7 @@ public abstract class CityPlay : GamePlay
 
     protected void PlayCity(int houses, string rating) => PlayCity(Enumerable.Repeat(rating, houses).ToArray());
 
-    int EndCards => Output.Split('\n').Count(line => line == "canvas: GameOverCanvas");
+    int EndCards => Lines("canvas: GameOverCanvas");
 
     /// <summary>
     /// Clicks the end card's button and asserts that this click showed the ad before the canvas

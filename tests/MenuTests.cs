@@ -8,7 +8,7 @@ public class MenuTests : Play
     void Launch(string save)
     {
         if (save != null)
-            File.WriteAllText(Path.Combine(dataFolder, "save.json"), save);
+            Save(save);
         Host.LoadScene(1);
     }
 
@@ -68,6 +68,6 @@ public class MenuTests : Play
         Screens.ClickCity("Hilltop");
         Assert.NotNull(GameObject.Find("GameCanvas"));
         Assert.Equal("Hilltop", CityManager.Instance.CurrentCity.name);
-        Assert.Equal("Hilltop", GameObject.Find("Sign").GetComponent<TMPro.TMP_Text>().text);
+        Assert.Equal("Hilltop", Find<TMPro.TMP_Text>("Sign").text);
     }
 }

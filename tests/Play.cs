@@ -40,6 +40,10 @@ public abstract class Play : IDisposable
 
     protected string Output => output.ToString();
 
+    protected int Lines(string line) => Output.Split('\n').Count(l => l == line);
+
+    protected void Save(string json) => File.WriteAllText(Path.Combine(dataFolder, "save.json"), json);
+
     protected static void Seconds(float seconds)
     {
         for (float t = 0f; t < seconds; t += Step)
@@ -73,7 +77,7 @@ public abstract class GamePlay : Play
     {
         CityManager.Instance.cities.ForEach(c => c.highScore = 0);
         if (save != null)
-            File.WriteAllText(Path.Combine(dataFolder, "save.json"), save);
+            Save(save);
         Host.LoadScene(1);
     }
 

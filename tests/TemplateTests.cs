@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using GameEventSystem;
 using P7.CanvasFlow;
@@ -31,10 +30,6 @@ public abstract class Built : Play
         Host.KeyUp(key);
         Host.Frame(Step);
     }
-
-    protected void Save(string json) => File.WriteAllText(Path.Combine(dataFolder, "save.json"), json);
-
-    protected int Lines(string line) => Output.Split('\n').Count(l => l == line);
 }
 
 public class GameSceneTests : GamePlay
