@@ -1,6 +1,8 @@
 using UnityEngine;
 using Spine.Unity;
 using Spine;
+using Animation = Spine.Animation;
+using AnimationState = Spine.AnimationState;
 
 /// <summary>
 /// Thin wrapper over a Spine skeleton's AnimationState; Start caches the state, animation list and

@@ -22,13 +22,13 @@ public static class Effects
         {
             if (timer < fadeDuration)
             {
-                col = Color.Lerp(startCol, new Color(1, 1, 1, 1), timer);
+                col = Color.Lerp(startCol, new Color(1, 1, 1, 1), timer / fadeDuration);
                 alpha = col.a;
             }
 
             if (timer >= duration - fadeDuration)
             {
-                col = Color.Lerp(startCol, new Color(1, 1, 1, 0), timer - (duration - fadeDuration));
+                col = Color.Lerp(new Color(1, 1, 1, 1), new Color(1, 1, 1, 0), (timer - (duration - fadeDuration)) / fadeDuration);
                 alpha = col.a;
             }
 

@@ -122,7 +122,7 @@ public class ProgressionUI : MonoBehaviour
                 if (refs.progressionSlider.fillAmount == 1)
                 {
                     refs.progressionSlider.fillAmount   = 0.0f;
-                    refs.levelLabel.text        = (nextLvl + 1).ToString();
+                    refs.levelLabel.text        = (nextLvl + 1).ToString() + "/" + MAX_LEVELS;
                     isSmoothUpdate              = false;
                 }
             }
@@ -149,9 +149,9 @@ public class ProgressionUI : MonoBehaviour
        
         float value                         = ((float)currentStep / data.stepsInLevel) * 100;
        
-        // Start value is already 0..1 while the step value is 0..100, so they are added in
-        // different units before dividing by 100.
-        smoothEndValue                      = (smoothStartValue + value)/100;
+        // Start value is already 0..1 while the step value is 0..100, so only the step value is
+        // divided by 100.
+        smoothEndValue                      = smoothStartValue + value/100;
         refs.levelLabel.text                = data.level.ToString() + "/" + MAX_LEVELS;
         nextLvl                             = data.level;
     }

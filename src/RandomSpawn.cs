@@ -8,10 +8,11 @@ public class RandomSpawn : MonoBehaviour
     public float MaxSize;
     public float MaxRotation;
     public int MaskOrder;
-    public int mask = UnityEngine.LayerMask.NameToLayer("UI");
+    public int mask;
 
     void Start()
     {
+        mask = UnityEngine.LayerMask.NameToLayer("UI");
         // Random.value is in 0..1, so count ranges from 0 to MaxCount inclusive.
         int count = Mathf.RoundToInt(Random.value * MaxCount);
 
@@ -22,7 +23,7 @@ public class RandomSpawn : MonoBehaviour
             go.transform.parent = transform;
             // Positions fall within ±MaxRange/2 around this object on both axes.
             go.transform.localPosition = new Vector3((Random.value - 0.5f) * MaxRange, (Random.value - 0.5f) * MaxRange, 0);
-            go.transform.localScale = new Vector3(MaxSize + Random.value * MaxSize * 2, 0, 0);
+            go.transform.localScale = Vector3.one * (MaxSize + Random.value * MaxSize * 2);
             // Rotation ranges from 0 to 2*MaxRotation degrees.
             go.transform.localRotation = Quaternion.Euler(0, 0, Random.value * MaxRotation * 2);
 

@@ -5,12 +5,13 @@ using UnityEngine;
 public class SnapShotCamera: MonoBehaviour {
     [SerializeField] private References refs;
     /// <summary>
-    /// Shifts the camera by xOffset for a single render and restores the offset and the active
-    /// RenderTexture afterwards.
+    /// Shifts the camera by xOffset for a single render and restores the offset, the camera's
+    /// target and the active RenderTexture afterwards.
     /// </summary>
     public void Snap(float xOffset, int width, int height, string path) {
         refs.camera.transform.Translate(xOffset, 0, 0);
         RenderTexture currentRT = RenderTexture.active;
+        RenderTexture currentTarget = refs.camera.targetTexture;
 
         var renderTexture = new RenderTexture(width, height, 32);
 
@@ -27,6 +28,7 @@ public class SnapShotCamera: MonoBehaviour {
         Destroy(renderTexture);
 
         RenderTexture.active = currentRT;
+        refs.camera.targetTexture = currentTarget;
 
         refs.camera.transform.Translate(-xOffset, 0, 0);
     }

@@ -91,12 +91,12 @@ public class TweenNewLevel : MonoBehaviour
         }
 
 
-        // tweenStartPosition picks a point between start and end and scales duration by the same
-        // fraction; 0 gives a zero-length tween.
+        // tweenStartPosition picks a point between start and end and scales duration by the
+        // fraction left; 0 gives the full run.
         float start = Mathf.Lerp(this.start, end, tweenStartPosition);
         float value = start;
 
-        currentTween = DOTween.To(() => value, x => value = x, end, duration * tweenStartPosition)
+        currentTween = DOTween.To(() => value, x => value = x, end, duration * (1 - tweenStartPosition))
         .OnUpdate(() => transform.localPosition = new Vector3(value, transform.localPosition.y, transform.localPosition.z))
             .OnComplete(tweenCompleted)
         .SetEase(ease);

@@ -7,6 +7,6 @@ public class WindowCitizens : MonoBehaviour
     private Transform citizen;
     public void Init(SpriteRenderer renderer, int xCount, int yCount, float duration)
     {
-        Utils.Grid(xCount, yCount).Select(pos => Instantiate(citizen, transform).ApplyAction(t => { }));
+        Utils.Grid(xCount, yCount).Select(pos => Instantiate(citizen, transform).ApplyAction(t => { })).ToList();
     }
 }

@@ -39,9 +39,9 @@ public class Windows : MonoBehaviour
             .ContinueWithNew(durationRange)
             .AddOngoing((f) =>
             {
-                // Curve input is (f / lerpMul - offset) / lerpMul, so it goes negative before a
-                // window's turn; popupAnim must hold a sensible value below 0.
-                windows.ForEach(x => x.w.transform.localScale = new Vector3(1f, popupAnim.Evaluate((f / lerpMul - x.x) / lerpMul)) * citizenScale);
+                // Curve input is (f - offset) / lerpMul, so it goes negative before a window's
+                // turn; popupAnim must hold a sensible value below 0.
+                windows.ForEach(x => x.w.transform.localScale = new Vector3(1f, popupAnim.Evaluate((f - x.x) / lerpMul)) * citizenScale);
             })
             .Run();
     }

@@ -67,6 +67,8 @@ public class ComponentTests : Built
         {
             var renderer = leaf.GetComponent<SpriteRenderer>();
             Assert.Equal(("Leaf(Clone)", 5, 3), (leaf.name, leaf.gameObject.layer, renderer.sortingOrder));
+            Assert.Equal(leaf.localScale.x, leaf.localScale.y);
+            Assert.InRange(leaf.localScale.x, 1f, 3f);
             Assert.Contains(renderer.sprite, sprites);
         }
     }
@@ -94,7 +96,7 @@ public class ComponentTests : Built
     }
 
     [Fact]
-    public void ShowImageCoroutineEnablesTheImageAndFadesItIn()
+    public void ShowImageCoroutineEnablesTheImageFadesItInHoldsItAndFadesItOut()
     {
         Image image = null;
         Scene(() => image = Scenes.Add<Image>("Flash"));
@@ -102,13 +104,24 @@ public class ComponentTests : Built
         image.gameObject.AddComponent<MonoBehaviour>().StartCoroutine(image.ShowImageCoroutine(1f));
         Assert.True(image.enabled);
         var alphas = new List<float>();
-        for (int i = 0; i < 10; i++)
+        for (int i = 0; i < 70; i++)
         {
             Host.Frame(Step);
             alphas.Add(image.color.a);
         }
-        Assert.Equal(alphas.OrderBy(a => a), alphas);
-        Assert.InRange(alphas.Last(), 0.1f, 0.2f);
+        Assert.Equal(alphas.Take(12).OrderBy(a => a), alphas.Take(12));
+        Assert.InRange(alphas[30], 0.9f, 1f);
+        Assert.Equal(alphas.Skip(48).OrderByDescending(a => a), alphas.Skip(48));
+        Assert.InRange(alphas.Last(), 0f, 0.1f);
+    }
+
+    [Fact]
+    public void WindowCitizensInitAddsACitizenForEachCell()
+    {
+        WindowCitizens citizens = null;
+        Scene(() => citizens = Host.Set(Scenes.Add<WindowCitizens>("Windows"), ("citizen", Scenes.Prefab("Citizen").transform)));
+        citizens.Init(null, 2, 3, 1f);
+        Assert.Equal(6, citizens.transform.childCount);
     }
 
     [Fact]

@@ -174,6 +174,7 @@ public class ProgressionHudTests : Built
     Progression progression;
     ProgressionUI ui;
     SkillPerkManager perks;
+    TweenNewLevel banner;
     GameObject holder;
     readonly List<string> sent = new();
 
@@ -192,7 +193,7 @@ public class ProgressionHudTests : Built
             };
             progression = Scenes.Add<Progression>("Progression");
             progression.refs = new Progression.References { UI = ui, levels = new[] { 1, 2, 3 }.Select(Level).ToList() };
-            var banner = Scenes.Add<TweenNewLevel>("Banner");
+            banner = Host.Set(Scenes.Add<TweenNewLevel>("Banner"), ("start", -100f), ("end", 100f), ("duration", 1f));
             var label = Scenes.Make("BannerText", banner.transform, false);
             banner.refs = new TweenNewLevel.References { progression = progression, textLabelObjet = label, newLevelLabel = label.AddComponent<Text>() };
             holder = Scenes.Make("ParticleHolderX");
@@ -236,6 +237,23 @@ public class ProgressionHudTests : Built
         Assert.InRange(ui.refs.progressionSlider.fillAmount, 0.2f, 0.9f);
         Until(() => sent.Contains("PROGRESSION_LEVEL_COMPLETED"), 3f);
         Assert.Contains("BannerText: LEVEL 2", Output);
+        Assert.Equal("2/50", ui.refs.levelLabel.text);
+        var xs = new List<float> { banner.transform.localPosition.x };
+        for (int i = 0; i < 40; i++)
+        {
+            Host.Frame(Step);
+            xs.Add(banner.transform.localPosition.x);
+        }
+        Assert.Equal(xs.OrderBy(x => x), xs);
+    }
+
+    [Fact]
+    public void SmoothUpdateFillsTheBarOnFromItsFillByTheSteps()
+    {
+        ui.refs.progressionSlider.fillAmount = 0.25f;
+        ui.updateProgressionSmoothly(1, Level(2), false);
+        Seconds(1f);
+        Assert.InRange(ui.refs.progressionSlider.fillAmount, 0.49f, 0.51f);
         Assert.Equal("2/50", ui.refs.levelLabel.text);
     }
 

@@ -2,7 +2,10 @@
 // SceneManager): no engine can be had here; the host (Host.cs) drives them.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -40,7 +43,11 @@ namespace UnityEngine
     {
         static readonly string[] builtIn = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
 
-        public static int NameToLayer(string layerName) => Array.IndexOf(builtIn, layerName);
+        // As in Unity, a MonoBehaviour's constructor (its field initializers too) may not look a layer up.
+        public static int NameToLayer(string layerName)
+            => new StackTrace().GetFrames().Any(f => f.GetMethod() is ConstructorInfo c && typeof(MonoBehaviour).IsAssignableFrom(c.DeclaringType))
+                ? throw new InvalidOperationException("NameToLayer is not allowed to be called from a MonoBehaviour constructor")
+                : Array.IndexOf(builtIn, layerName);
     }
 
     public static class Resources
