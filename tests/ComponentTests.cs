@@ -103,12 +103,7 @@ public class ComponentTests : Built
         image.enabled = false;
         image.gameObject.AddComponent<MonoBehaviour>().StartCoroutine(image.ShowImageCoroutine(1f));
         Assert.True(image.enabled);
-        var alphas = new List<float>();
-        for (int i = 0; i < 70; i++)
-        {
-            Host.Frame(Step);
-            alphas.Add(image.color.a);
-        }
+        var alphas = Sample(70, () => image.color.a);
         Assert.Equal(alphas.Take(12).OrderBy(a => a), alphas.Take(12));
         Assert.InRange(alphas[30], 0.9f, 1f);
         Assert.Equal(alphas.Skip(48).OrderByDescending(a => a), alphas.Skip(48));

@@ -50,6 +50,14 @@ public abstract class Play : IDisposable
             Host.Frame(Step);
     }
 
+    /// <summary>Runs the frames, reading the value after each.</summary>
+    protected static List<float> Sample(int frames, Func<float> read)
+        => Enumerable.Range(0, frames).Select(_ =>
+        {
+            Host.Frame(Step);
+            return read();
+        }).ToList();
+
     protected static void Until(Func<bool> condition, float maxSeconds = 60f)
     {
         for (float t = 0f; !condition(); t += Step)

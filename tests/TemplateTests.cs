@@ -238,12 +238,7 @@ public class ProgressionHudTests : Built
         Until(() => sent.Contains("PROGRESSION_LEVEL_COMPLETED"), 3f);
         Assert.Contains("BannerText: LEVEL 2", Output);
         Assert.Equal("2/50", ui.refs.levelLabel.text);
-        var xs = new List<float> { banner.transform.localPosition.x };
-        for (int i = 0; i < 40; i++)
-        {
-            Host.Frame(Step);
-            xs.Add(banner.transform.localPosition.x);
-        }
+        var xs = new[] { banner.transform.localPosition.x }.Concat(Sample(40, () => banner.transform.localPosition.x)).ToList();
         Assert.Equal(xs.OrderBy(x => x), xs);
     }
 
